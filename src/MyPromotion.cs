@@ -7,7 +7,8 @@ public class MyPromotion : MonoBehaviour
 
 	public Sprite[] _Photos;
 
-	const string webServiceUrl = "https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec?action=GetMyAd&self=";
+	public string webServiceUrl = "https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec?action=GetMyAd&self=";
+	public string connectionCheckUrl = "http://google.com";
 	const string mySelf = "kpopnames";
 	const float maxWaitTime = 60f;
 
@@ -36,7 +37,7 @@ public class MyPromotion : MonoBehaviour
 	{
 		// The service is queried only after a plain request succeeds; without a connection nothing
 		// loads and imInited stays false.
-		WWW www = new WWW("http://google.com");
+		WWW www = new WWW(connectionCheckUrl);
 		yield return www;
 
 		if (www.error == null)

@@ -9,6 +9,8 @@ public class MyUtils
 		"PRGKnowledge","PRGBand","PRGMV","PRGSong"
 	};
 	public static int _UnlockCondition = 8;
+	// The media host that BandLIB, MVLib and SongLIB load the levels' files from.
+	public static string _MediaLink = "https://media.example/quiz/";
 
 	public static bool AllGamesAreUnlock()
 	{
