@@ -164,9 +164,9 @@ public class PlayControl : MonoBehaviour
 		//Check the position in Name
 		for (int i = 0; i < _NameNoSpace.Length; i++)
 		{
-			// Places the hint in the first slot with that letter, clearing it if filled; a
-			// repeated letter always targets its first slot.
-			if (_NameNoSpace.Substring(i,1) == cha)
+			// Places the hint in the first slot with that letter that doesn't hold it yet, clearing
+			// it if filled; a repeated letter goes on to its next slot.
+			if (_NameNoSpace.Substring(i,1) == cha && theChas[i].GetComponent<APBItem>().myCha.text != cha)
 			{
 				if (theChas[i].GetComponent<APBItem>().myCha.text.Length > 0)
 				{

@@ -106,7 +106,7 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
-	public void HintPutsATileInItsSlotAndRestartsAFullWrongAnswer()
+	public void HintPutsATileInItsSlotEvenARepeatedLetterAndRestartsAFullWrongAnswer()
 	{
 		Start(media);
 		Tap(0);
@@ -117,6 +117,12 @@ public class GameTests : IDisposable
 		scene.play.MakeAHint();
 		Assert.Matches("^(B__|_T_|__S)$", Slots);
 		Assert.Equal(2, scene.Tiles().Count);
+		MyUtils.updateSaveInt(MyUtils._KeyProgress[0], 4);
+		scene.play.clickNextLevel();
+		Engine.Run();
+		for (int i = 0; i < "BIGBANG".Length; i++) scene.play.MakeAHint();
+		Engine.Run();
+		Assert.Equal("Correct", scene.ScreenShown());
 	}
 
 	[Fact]
