@@ -142,8 +142,9 @@ public class MyPromotion : MonoBehaviour
                 {
                     if (inSaveFolder) System.IO.File.WriteAllBytes(thePath, _Connection.bytes);
 
-                    Rect rect = new Rect(0, 0, _Connection.texture.width, _Connection.texture.height);
-                    _Photos[i] = Sprite.Create(_Connection.texture, rect, new Vector2(0.5f, 0.5f));
+                    Texture2D tex = _Connection.texture;
+                    Rect rect = new Rect(0, 0, tex.width, tex.height);
+                    _Photos[i] = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f));
                 }
             }
 		}

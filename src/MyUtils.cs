@@ -103,8 +103,8 @@ public class MyUtils
 		// Shuffles the array in place; the array returned is the same one passed in.
 		int[] shuffled = oriArray;
 		for (int i = shuffled.Length - 1; i > 0; i--) {
-			//Pick a random index, from 0 to i - 1
-			int rand = Random.Range (0, i);
+			//Pick a random index, from 0 to i
+			int rand = Random.Range (0, i + 1);
 			//Swap elements of i and rand
 			int temp = shuffled [i];
 			shuffled [i] = shuffled [rand];

@@ -152,8 +152,9 @@ public class PlayBuild : MonoBehaviour
 
 					if ((playingGameID == 1) || (playingGameID == 2))
 					{
-						Rect rect = new Rect(0, 0, _SConnection.texture.width, _SConnection.texture.height);
-						_ThePhoto.sprite = Sprite.Create(_SConnection.texture, rect, new Vector2(0.5f, 0.5f));
+						Texture2D tex = _SConnection.texture;
+						Rect rect = new Rect(0, 0, tex.width, tex.height);
+						_ThePhoto.sprite = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f));
 					}
 					else if (playingGameID == 3)
 					{
@@ -203,8 +204,9 @@ public class PlayBuild : MonoBehaviour
 
 				if ((playingGameID == 1) || (playingGameID == 2))
 				{
-					Rect rect = new Rect(0, 0, _Connection.texture.width, _Connection.texture.height);
-					_ThePhoto.sprite = Sprite.Create(_Connection.texture, rect, new Vector2(0.5f, 0.5f));
+					Texture2D tex = _Connection.texture;
+					Rect rect = new Rect(0, 0, tex.width, tex.height);
+					_ThePhoto.sprite = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f));
 				}
 				else if (playingGameID == 3)
 				{

@@ -82,6 +82,8 @@ public class GameTests : IDisposable
 		string tiles = string.Concat(scene.Tiles().Select(t => t.myCha.text));
 		Assert.NotEqual("STRAYKIDS", tiles);
 		Assert.Equal("ADIKRSSTY", string.Concat(tiles.OrderBy(c => c)));
+		// Every order can come up, those that leave a tile in its place among them.
+		Assert.Equal(6, Enumerable.Range(0, 200).Select(i => string.Join(",", MyUtils.shuffleInt(new[] { 0, 1, 2 }))).Distinct().Count());
 	}
 
 	[Fact]
