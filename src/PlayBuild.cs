@@ -158,7 +158,7 @@ public class PlayBuild : MonoBehaviour
 					}
 					else if (playingGameID == 3)
 					{
-						((MonoBehaviour)this).gameObject.GetComponent<AudioSource>().clip = _SConnection.GetAudioClip(false,false);
+						gameObject.GetComponent<AudioSource>().clip = _SConnection.GetAudioClip(false,false);
 					}
 
 					yield return new WaitForEndOfFrame();
@@ -210,7 +210,7 @@ public class PlayBuild : MonoBehaviour
 				}
 				else if (playingGameID == 3)
 				{
-					((MonoBehaviour)this).gameObject.GetComponent<AudioSource>().clip = _Connection.GetAudioClip(false, false);
+					gameObject.GetComponent<AudioSource>().clip = _Connection.GetAudioClip(false, false);
 				}
 
 				yield return new WaitForEndOfFrame();
@@ -259,7 +259,7 @@ public class PlayBuild : MonoBehaviour
 			RectTransform lrt = tempLine.GetComponent<RectTransform>();
 			lrt.sizeDelta = new Vector2(lineWid, 33);
 
-			lrt.anchoredPosition = new Vector2(0f, 0f - (((float)i + 0.5f) * _SizeForName * 1.1f));
+			lrt.anchoredPosition = new Vector2(0f, 0f - ((i + 0.5f) * _SizeForName * 1.1f));
 
 			float cPos = 0f;
 			string[] tempWords = _TheNameLines[i].Split(' ');
@@ -330,7 +330,7 @@ public class PlayBuild : MonoBehaviour
 			RectTransform lrt = tempLine.GetComponent<RectTransform>();
 			lrt.sizeDelta = new Vector2(lineWid, 33 * 1.2f);
 
-			lrt.anchoredPosition = new Vector2(0f, 0f - (((float)i  + 0.5f) * _SizeForLetter * 1.1f));
+			lrt.anchoredPosition = new Vector2(0f, 0f - ((i + 0.5f) * _SizeForLetter * 1.1f));
 
 			float cPos = 0f;
 			for (int j = 0; j < allCharInLine; j++)
@@ -358,7 +358,7 @@ public class PlayBuild : MonoBehaviour
 	private void CalculateSizes()
 	{
 		// Width is measured in canvas units, matching the scaler's reference height.
-		float _Ratio = (float)Screen.height / cvScaler.referenceResolution.y;
+		float _Ratio = Screen.height / cvScaler.referenceResolution.y;
 		scrWid = Screen.width / _Ratio;
 
 		float orSIzeX = 560f;
