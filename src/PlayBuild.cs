@@ -244,7 +244,7 @@ public class PlayBuild : MonoBehaviour
 
 		// Wraps words into lines of at most 8 characters, counting the leading space, so a line
 		// holds about 7 letters. A single longer word still gets its own line.
-		string _TheNameLine = ResolveTextSize(_NameWithSpace, 8);
+		string _TheNameLine = ResolveTextSize(_NameWithSpace, _MaxNameInLine);
 		string[] _TheNameLines = _TheNameLine.Split('\n');
 
 		_RName.anchoredPosition = new Vector2(0f, 0f - _HeiOfQuestion);
@@ -322,7 +322,7 @@ public class PlayBuild : MonoBehaviour
 			// letters put 7, 7 and 0.
 			if (allLines > (i + 1)) allCharInLine = _MaxLetterInLine;
 			else if (allLines == 0) allCharInLine = _ItemLetters.Length;
-			else allCharInLine = _ItemLetters.Length % 7;
+			else allCharInLine = _ItemLetters.Length % _MaxLetterInLine;
 
 			GameObject tempLine = AnAvailablePoolItem(_PoolOfLine);
 			tempLine.transform.SetParent(_RLetter.gameObject.transform, false);
