@@ -101,15 +101,14 @@ public class MyUtils
 	public static int[] shuffleInt(int[] oriArray)
 	{
 		// Shuffles the array in place; the array returned is the same one passed in.
-		int[] shuffled = oriArray;
-		for (int i = shuffled.Length - 1; i > 0; i--) {
+		for (int i = oriArray.Length - 1; i > 0; i--) {
 			//Pick a random index, from 0 to i
 			int rand = Random.Range (0, i + 1);
 			//Swap elements of i and rand
-			int temp = shuffled [i];
-			shuffled [i] = shuffled [rand];
-			shuffled [rand] = temp;
+			int temp = oriArray [i];
+			oriArray [i] = oriArray [rand];
+			oriArray [rand] = temp;
 		}
-		return shuffled;
+		return oriArray;
 	}
 }

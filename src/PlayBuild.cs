@@ -244,8 +244,7 @@ public class PlayBuild : MonoBehaviour
 
 		// Wraps words into lines of at most 8 characters, counting the leading space, so a line
 		// holds about 7 letters. A single longer word still gets its own line.
-		string _TheNameLine = ResolveTextSize(_NameWithSpace, _MaxNameInLine);
-		string[] _TheNameLines = _TheNameLine.Split('\n');
+		string[] _TheNameLines = ResolveTextSize(_NameWithSpace, _MaxNameInLine).Split('\n');
 
 		_RName.anchoredPosition = new Vector2(0f, 0f - _HeiOfQuestion);
 		// One spare row of height is added below the last line, e.g. 2 lines give 3 * 30 = 90.

@@ -83,8 +83,7 @@ public class PlayControl : MonoBehaviour
 			playing = false;
 			for (int i = 0; i < theChas.Length; i++)
 			{
-				string seChecking = theChas[i].GetComponent<APBItem>().myCha.text;
-				if (seChecking == string.Empty)
+				if (theChas[i].GetComponent<APBItem>().myCha.text == string.Empty)
 				{
 					theChas[i].GetComponent<APBItem>().changeText(txt);
 					sPlayer.clip = sounds[0];
