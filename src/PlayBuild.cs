@@ -89,7 +89,7 @@ public class PlayBuild : MonoBehaviour
 		// A pool of 15 lines is shared by name lines and letter lines; AnAvailablePoolItem returns
 		// null once all 15 are active.
 		_PoolOfLine = PrepareAPool(_PoolOfLine, 15, prfLine);
-		SetUpSongName();
+		SetUpName();
 		SetUpLetter();
 
 		float newHei = (_HeiOfQuestion) + (_RName.sizeDelta.y) + (_RLetter.sizeDelta.y);
@@ -235,7 +235,7 @@ public class PlayBuild : MonoBehaviour
 		}
 	}
 
-	private void SetUpSongName()
+	private void SetUpName()
 	{
 		_PoolOfName = PrepareAPool(_PoolOfName, _NameNoSpace.Length, prfName);
 
